@@ -76,7 +76,7 @@ namespace RenraRa
         {
             Callout.DepartmentArea DepartmentArea = (Callout.DepartmentArea)GetPlayerData().DepartmentArea;
             // Random.Next excludes its upper bound, so each area draws from its own slice of
-            // jobCoords: Paleto_SP gets 0–3, Los_Santos 4–8 and Sandy_Shores 9–13. The slices must
+            // jobCoords: Paleto_SP gets 0–3, Sandy_Shores 4–7 and Los_Santos 8–13. The slices must
             // stay within the 14 entries, so adding sites means moving these bounds.
             if (DepartmentArea == Callout.DepartmentArea.Paleto_SP)
             {
@@ -84,11 +84,11 @@ namespace RenraRa
             }
             if (DepartmentArea == Callout.DepartmentArea.Los_Santos)
             {
-                jobSelect = random.Next(4,9);
+                jobSelect = random.Next(8,14);
             }
             if (DepartmentArea == Callout.DepartmentArea.Sandy_Shores)
             {
-                jobSelect = random.Next(9,14);
+                jobSelect = random.Next(4,8);
             }
             jobLocation = jobCoords[jobSelect];
             InitBase(jobLocation);
@@ -137,7 +137,7 @@ namespace RenraRa
             }
             else 
             { 
-                vehicle.LockStatus.Equals(true); 
+                vehicle.LockStatus = VehicleLockStatus.Locked; 
             }
           
         }
