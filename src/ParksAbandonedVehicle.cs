@@ -92,8 +92,7 @@ namespace RenraRa
             }
             jobLocation = jobCoords[jobSelect];
             InitBase(jobLocation);
-            string jobselectstring1 = jobSelect.ToString();
-            Debug.WriteLine("JobSelect: " + jobselectstring1);
+            Debug.WriteLine("JobSelect: " + jobSelect);
             ShortName = "Abandoned/Suspiscious Vehicle";
             CalloutDescription = "A vehicle has been reported to have been in the same location for a number of hours. It's not clear if its abandoned or if anyone is with it. " +
                 "\nAttend the location and investigate.";
