@@ -125,13 +125,11 @@ namespace RenraRa
                 {
                     suspect.Task.ReactAndFlee(player);
                     // ~r~ colours the following text red.
-                    string blyatisk = "~r~ The smell of Marijuana emmanates from the car.";
-                    Notification(blyatisk);
+                    Notification("~r~ The smell of Marijuana emmanates from the car.");
                 }
                 else
                 {
-                    string blyatisk = "~r~ The smell of Marijuana emmanates from the car.";
-                    Notification(blyatisk);
+                    Notification("~r~ The smell of Marijuana emmanates from the car.");
                 }
             }
             else 
